@@ -1,0 +1,217 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.IO;
+
+internal partial class LockedStringList : MarshalByRefObject, IStringStore, IEnumerable
+{
+    private string fileName;
+    private object syncRoot;
+
+    ///////////////////////////////////////////////////////////////////////
+    //RemoveAt
+    ///////////////////////////////////////////////////////////////////////
+    public bool RemoveAt(int index)
+    {
+        bool bResult = false;
+
+        lock (syncRoot)
+        {
+            if (index >= 0 && index < bk.Count)
+            {
+                try
+                {
+                    bk.RemoveAt(index);
+                    // Each change is persisted immediately. If saving reports failure, the list is
+                    // reloaded from the file so memory matches disk.
+                    bResult = Save();
+
+                    if (!bResult)
+                    {
+                        Load();
+                    }
+                }
+                catch (ArgumentOutOfRangeException)
+                {
+                    bResult = false;
+                }
+            }
+        }
+
+        return bResult;
+    }
+
+    ///////////////////////////////////////////////////////////////////////
+    //ClearAll
+    ///////////////////////////////////////////////////////////////////////
+    public bool ClearAll()
+    {
+        bool bResult = false;
+
+        lock (syncRoot)
+        {
+            bk.Clear();
+            // Same save-then-reload-on-failure rule as RemoveAt.
+            bResult = Save();
+
+            if (!bResult)
+            {
+                Load();
+            }
+        }
+
+        return bResult;
+    }
+
+    ///////////////////////////////////////////////////////////////////////
+    //ClearInMemory
+    ///////////////////////////////////////////////////////////////////////
+    public void ClearInMemory()
+    {
+        lock (syncRoot)
+        {
+            // Only memory is cleared. The file keeps the old items until the next Save.
+            bk.Clear();
+        }
+    }
+
+    ///////////////////////////////////////////////////////////////////////
+    //SetState
+    ///////////////////////////////////////////////////////////////////////
+    public bool SetState(int index, bool selected)
+    {
+        bool bResult = false;
+
+        lock (syncRoot)
+        {
+            if (index >= 0 && index < bk.Count)
+            {
+                // The selected state is stored on the item as 1 or 0. It is not saved here.
+                bk[index].R((selected)?1:0);
+                bResult = true;
+            }
+        }
+
+        return bResult;
+    }
+
+    ///////////////////////////////////////////////////////////////////////
+    //Save
+    ///////////////////////////////////////////////////////////////////////
+    public bool Save()
+    {
+        bool bResult;
+
+        lock (syncRoot)
+        {
+            if (fileName == StringLookup.a(""))
+            {
+                bResult = false;
+            }
+            else
+            {
+                // A file that could not be written is deleted, so a stale copy is not read back
+                // later. The result is true whenever a file name is set.
+                if (!bl.TrySaveCollection(bk, bm, fileName, false))
+                {
+                    File.Delete(fileName);
+                }
+
+                bResult = true;
+            }
+        }
+
+        return bResult;
+    }
+
+    ///////////////////////////////////////////////////////////////////////
+    //Load
+    ///////////////////////////////////////////////////////////////////////
+    public bool Load()
+    {
+        bool bResult;
+
+        lock (syncRoot)
+        {
+            if (fileName == StringLookup.a(""))
+            {
+                bResult = false;
+            }
+            else
+            {
+                // An unreadable file, such as one from another user or a corrupt one, is deleted.
+                // A missing file throws FileNotFoundException out of this method.
+                if (!bl.TryLoadCollection(bk, bm, fileName, false))
+                {
+                    File.Delete(fileName);
+                }
+
+                bResult = true;
+            }
+        }
+
+        return bResult;
+    }
+
+    //IEnumerable implementation
+    #region IEnumerable Members
+
+    public IEnumerator GetEnumerator()
+    {
+        IEnumerator ienum;
+        lock (syncRoot)
+        {
+            // Only obtaining the enumerator is locked. Iteration itself happens after the lock is
+            // released.
+            ienum = bk.GetEnumerator();
+        }
+
+        return ienum;
+    }
+
+    #endregion
+    
+    //properties
+    #region Public Properties
+
+    public int Count
+    {
+        get
+        {
+            int iCount;
+            lock (syncRoot)
+            {
+                iCount = bk.Count;
+            }
+
+            return iCount;
+        }
+    }
+
+    public string DbToClientStr
+    {
+        get
+        {
+            string sResult;
+
+            lock (syncRoot)
+            {
+                string s;
+
+                // Yields an empty string if any item contains the separator.
+                if (bm.JoinItems(bk, out s))
+                {
+                    sResult = s;
+                }
+                else
+                {
+                    sResult = StringLookup.a("");
+                }
+            }
+
+            return sResult;
+        }
+    }
+
+    #endregion
+}
