@@ -24,7 +24,7 @@ internal abstract class BackgroundTask
 
     public virtual Boolean Start()
     {
-        return StartThread(true, StringLookup.a(""));
+        return StartThread(true, StringDecoder.Decode(""));
     }
 
     public virtual Boolean StartThread(Boolean bGoBackground, string threadName)

@@ -104,7 +104,7 @@ internal partial class LockedStringList : MarshalByRefObject, IStringStore, IEnu
 
         lock (syncRoot)
         {
-            if (fileName == StringLookup.a(""))
+            if (fileName == StringDecoder.Decode(""))
             {
                 bResult = false;
             }
@@ -133,7 +133,7 @@ internal partial class LockedStringList : MarshalByRefObject, IStringStore, IEnu
 
         lock (syncRoot)
         {
-            if (fileName == StringLookup.a(""))
+            if (fileName == StringDecoder.Decode(""))
             {
                 bResult = false;
             }
@@ -205,7 +205,7 @@ internal partial class LockedStringList : MarshalByRefObject, IStringStore, IEnu
                 }
                 else
                 {
-                    sResult = StringLookup.a("");
+                    sResult = StringDecoder.Decode("");
                 }
             }
 

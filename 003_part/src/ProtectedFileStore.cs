@@ -31,7 +31,7 @@ internal class ProtectedFileStore<T0> : StoreBase<T0>
     ///////////////////////////////////////////////////////////////////////
     public bool TrySaveIsolated(byte[] buffer, int bytes, string file)
     {
-        if (file == StringLookup.a(""))
+        if (file == StringDecoder.Decode(""))
             return false;
 
         bool bResult = false;
@@ -85,7 +85,7 @@ internal class ProtectedFileStore<T0> : StoreBase<T0>
 
         // The empty-name check is repeated here because the isolated branch above returns before
         // reaching it.
-        if (file == StringLookup.a(""))
+        if (file == StringDecoder.Decode(""))
             return false;
 
         bool bResult = false;
@@ -121,7 +121,7 @@ internal class ProtectedFileStore<T0> : StoreBase<T0>
     ///////////////////////////////////////////////////////////////////////
     public bool TrySaveCollectionIsolated(ICollection<T0> z, CollectionCodec<T0> temp, string file)
     {
-        if (file == StringLookup.a(""))
+        if (file == StringDecoder.Decode(""))
             return false;
 
         bool bResult = false;
@@ -157,7 +157,7 @@ internal class ProtectedFileStore<T0> : StoreBase<T0>
             return TrySaveCollectionIsolated(z, temp, file);
         }
 
-        if (file == StringLookup.a(""))
+        if (file == StringDecoder.Decode(""))
             return false;
 
         bool bResult = false;
@@ -187,7 +187,7 @@ internal class ProtectedFileStore<T0> : StoreBase<T0>
     public bool TryLoadIsolated(ICollection<T0> z, CollectionCodec<T0> temp,
                      string file)
     {
-        if (file == StringLookup.a(""))
+        if (file == StringDecoder.Decode(""))
             return false;
 
         bool bResult = false;
@@ -249,7 +249,7 @@ internal class ProtectedFileStore<T0> : StoreBase<T0>
             return TryLoadIsolated(z, temp, file);
         }
 
-        if (file == StringLookup.a(""))
+        if (file == StringDecoder.Decode(""))
             return false;
 
         bool bResult = false;
@@ -442,7 +442,7 @@ internal class ProtectedFileStore<T0> : StoreBase<T0>
         {
             // A null or empty directory means the file sits at the store root, so nothing needs
             // creating and the call succeeds.
-            if (dir != null && dir != StringLookup.a(""))
+            if (dir != null && dir != StringDecoder.Decode(""))
             {
                 // The directory name is used as a search pattern. An empty result means the
                 // directory does not exist yet.
@@ -475,7 +475,7 @@ internal class ProtectedFileStore<T0> : StoreBase<T0>
         try
         {
             // A bare file name has no directory part, so there is nothing to create.
-            if (dir != null && dir != StringLookup.a(""))
+            if (dir != null && dir != StringDecoder.Decode(""))
             {
                 if (!Directory.Exists(dir))
                 {

@@ -15,7 +15,7 @@ internal class TextListCodec : CollectionCodec<string>
     [System.Runtime.CompilerServices.SpecialName]
     public string Separator()
     {
-        return StringLookup.a("ᓥ");
+        return StringDecoder.Decode("ᓥ");
     }
 
     ///////////////////////////////////////////////////////////////////////
@@ -54,7 +54,7 @@ internal class TextListCodec : CollectionCodec<string>
     public bool TryJoinItems(ICollection<string> z, out string sDelimitedStr)
     {
         bool bResult = false;
-        sDelimitedStr = StringLookup.a("");
+        sDelimitedStr = StringDecoder.Decode("");
 
         try
         {
@@ -64,13 +64,13 @@ internal class TextListCodec : CollectionCodec<string>
             {
                 // An item that contains the separator would come back as several items after a
                 // reload, so the whole join fails instead.
-                if (s.Contains(StringLookup.a("ᓥ")))
+                if (s.Contains(StringDecoder.Decode("ᓥ")))
                 {
                     return false;
                 }
 
                 sb.Append(s);
-                sb.Append(StringLookup.a("ᓥ"));
+                sb.Append(StringDecoder.Decode("ᓥ"));
             }
 
             sDelimitedStr = sb.ToString();
@@ -130,13 +130,13 @@ internal class TextListCodec : CollectionCodec<string>
         {
             // The trailing separator yields an empty last element. Empty elements are dropped
             // below, so empty strings never survive a round trip.
-            string[] items = sDelimitedStr.Split(StringLookup.a("ᓥ").ToCharArray());
+            string[] items = sDelimitedStr.Split(StringDecoder.Decode("ᓥ").ToCharArray());
             // The target is cleared only after Split has succeeded.
             z.Clear();
 
             foreach (string s in items)
             {
-                if (s != null && s != StringLookup.a("") && s.Length > 0)
+                if (s != null && s != StringDecoder.Decode("") && s.Length > 0)
                 {
                     z.Add(s);
                 }

@@ -1,0 +1,8 @@
+using System;
+
+/// <summary>
+/// A list of strings kept in a file.
+/// </summary>
+internal interface IStringStore
+{
+}
