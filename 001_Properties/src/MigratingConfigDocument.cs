@@ -8,6 +8,13 @@ using System.Text;
 class MigratingConfigDocument : ConfigDocument
 {
     private String expectedDefaultId;
+
+    public MigratingConfigDocument(string defaultDocFilename, string workingDocFilename, string defaultDocBaseDir, string workingDocBaseDir, string rootNode, Boolean workingDocNeedsUserPermissions, String expectedDefaultId)
+        : base(defaultDocFilename, workingDocFilename, defaultDocBaseDir, workingDocBaseDir, rootNode, workingDocNeedsUserPermissions)
+    {
+        this.expectedDefaultId = expectedDefaultId;
+    }
+
     protected override bool LoadDocument(bool reinit)
     {
         bool returnVal = false;

@@ -7,6 +7,13 @@ using System.Text;
 class RefreshingConfigDocument : ConfigDocument
 {
     private String expectedDefaultId;
+
+    public RefreshingConfigDocument(string defaultDocFilename, string workingDocFilename, string defaultDocBaseDir, string workingDocBaseDir, string rootNode, Boolean workingDocNeedsUserPermissions, String expectedDefaultId)
+        : base(defaultDocFilename, workingDocFilename, defaultDocBaseDir, workingDocBaseDir, rootNode, workingDocNeedsUserPermissions)
+    {
+        this.expectedDefaultId = expectedDefaultId;
+    }
+
     protected override bool LoadDocument(bool reinit)
     {
         bool returnVal = false;

@@ -1,0 +1,40 @@
+using System;
+using System.ComponentModel;
+
+/// <summary>
+/// Holds the activation flag and asks the licence server whether this machine is activated.
+/// </summary>
+abstract class ActivationBase
+{
+    /// <summary>
+    /// Called when the activation check is refused.
+    /// </summary>
+    public delegate void ActivationCallback();
+
+    protected Boolean Activated { get; set; }
+
+    protected LicenseValidator Activations { get; set; }
+
+    /// <summary>
+    /// True only when the licence server accepts this machine. Otherwise, or without a validator,
+    /// the callback runs and the result is false.
+    /// </summary>
+    public Boolean RunActivationCheck(ActivationCallback callback)
+    {
+        if (this.Activations != null && this.Activations.IsAccepted(MachineIdentity.GetMachineId()))
+        {
+            return true;
+        }
+        callback();
+        return false;
+    }
+
+    /// <summary>
+    /// Reports completed out of total, as a percentage, on the worker.
+    /// </summary>
+    protected void WritePercentComplete(int completed, Boolean completedKnown, int total, Boolean totalKnown, BackgroundWorker worker)
+    {
+        int percent = (completedKnown && totalKnown && total > 0) ? Math.Min(100, completed * 100 / total) : 0;
+        worker.ReportProgress(percent);
+    }
+}
