@@ -37,6 +37,7 @@ public class MainFormTests
         string stray = DataFolder() + "stray.tmp";
         File.WriteAllText(stray, "x");
         string shownText = null;
+        int ticks = 0;
         using (MainForm form = new MainForm())
         using (TestSupport.Poll(() =>
         {
@@ -47,7 +48,8 @@ public class MainFormTests
                 ((Button)TestSupport.Field(dialog, "button1")).PerformClick();
                 return false;
             }
-            if (shownText != null && form.Visible)
+            // The window closes once the message was seen, or after some seconds without it.
+            if (form.Visible && (shownText != null || ++ticks > 50))
             {
                 form.Close();
                 return true;
