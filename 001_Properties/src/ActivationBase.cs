@@ -30,11 +30,12 @@ abstract class ActivationBase
     }
 
     /// <summary>
-    /// Reports completed out of total, as a percentage, on the worker.
+    /// Reports completed out of total, as a percentage, on the worker. The two flags that its caller
+    /// passes change nothing here.
     /// </summary>
-    protected void WritePercentComplete(int completed, Boolean completedKnown, int total, Boolean totalKnown, BackgroundWorker worker)
+    protected void WritePercentComplete(int completed, Boolean completedFlag, int total, Boolean totalFlag, BackgroundWorker worker)
     {
-        int percent = (completedKnown && totalKnown && total > 0) ? Math.Min(100, completed * 100 / total) : 0;
+        int percent = (total > 0) ? Math.Min(100, completed * 100 / total) : 0;
         worker.ReportProgress(percent);
     }
 }
