@@ -53,7 +53,8 @@ partial class ConfigDocument
 
     /// <summary>
     /// The xpath is prefixed with the root node, so callers pass paths below it. Returns null if
-    /// nothing is loaded or Select throws. Otherwise the iterator has already been advanced once.
+    /// nothing is loaded, Select throws or no node matches. Otherwise the iterator has already been
+    /// advanced once, onto the first match.
     /// </summary>
     public XPathNodeIterator SelectNode(string xpath)
     {
@@ -64,7 +65,10 @@ partial class ConfigDocument
             if (selectNav != null)
             {
                 nav = selectNav.Select(StringDecoder.Decode("ᒘ") + this.rootNode + StringDecoder.Decode("ᒘ") + xpath);
-                nav.MoveNext();
+                if (!nav.MoveNext())
+                {
+                    nav = null;
+                }
             }
         }
         catch (Exception)

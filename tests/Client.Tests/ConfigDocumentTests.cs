@@ -88,6 +88,8 @@ public class ConfigDocumentTests
         Assert.False(doc.Save());
         Assert.Throws<FormatException>(() => doc.GetInt("SessionId"));
         Assert.Throws<AppException>(() => doc.SetNodeValue("Missing", "x"));
+        Assert.Throws<AppException>(() => doc.GetString("Missing"));
+        Assert.False(doc.InsertNewNode("Missing", "x"));
 
         ConfigDocument nothing = new ConfigDocument("missing.xml", "work.xml", dir, dir + "/none", "Settings", false);
         Assert.Throws<AppException>(() => nothing.GetString("SessionId"));
