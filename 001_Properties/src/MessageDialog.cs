@@ -36,8 +36,10 @@ public class MessageDialog : Form
     /// </summary>
     public static DialogResult Show(string text, string caption, MessageBoxButtons buttons, MessageBoxIcon icon)
     {
-        MessageDialog msgBox = new MessageDialog(text, caption, buttons, icon);
-        return msgBox.ShowDialog();
+        using (MessageDialog msgBox = new MessageDialog(text, caption, buttons, icon))
+        {
+            return msgBox.ShowDialog();
+        }
     }
 
     /// <summary>
@@ -45,8 +47,10 @@ public class MessageDialog : Form
     /// </summary>
     public static DialogResult Show(string text, string caption, MessageBoxButtons buttons)
     {
-        MessageDialog msgBox = new MessageDialog(text, caption, buttons, MessageBoxIcon.Information);
-        return msgBox.ShowDialog();
+        using (MessageDialog msgBox = new MessageDialog(text, caption, buttons, MessageBoxIcon.Information))
+        {
+            return msgBox.ShowDialog();
+        }
     }
     
     /// <summary>
@@ -90,6 +94,29 @@ public class MessageDialog : Form
             this.button2.Text = SecureKBClient.Properties.Resources.YesButtonText;
             this.button2.DialogResult = DialogResult.Yes;
             this.button2.Visible = true;
+        }
+        // YesNoCancel keeps Cancel on the middle button, with No on its right and Yes on its left.
+        if (buttons == MessageBoxButtons.YesNoCancel)
+        {
+            this.button1.Text = SecureKBClient.Properties.Resources.NoButtonText;
+            this.button1.DialogResult = DialogResult.No;
+            this.button1.Visible = true;
+            this.button3.Text = SecureKBClient.Properties.Resources.YesButtonText;
+            this.button3.DialogResult = DialogResult.Yes;
+            this.button3.Visible = true;
+        }
+        // AbortRetryIgnore reads Abort, Retry, Ignore from left to right.
+        if (buttons == MessageBoxButtons.AbortRetryIgnore)
+        {
+            this.button1.Text = SecureKBClient.Properties.Resources.IgnoreButtonText;
+            this.button1.DialogResult = DialogResult.Ignore;
+            this.button1.Visible = true;
+            this.button2.Text = SecureKBClient.Properties.Resources.RetryButtonText;
+            this.button2.DialogResult = DialogResult.Retry;
+            this.button2.Visible = true;
+            this.button3.Text = SecureKBClient.Properties.Resources.AbortButtonText;
+            this.button3.DialogResult = DialogResult.Abort;
+            this.button3.Visible = true;
         }
     }
 

@@ -40,7 +40,8 @@ public class MessageDialogTests
             new { Set = MessageBoxButtons.OKCancel, Shown = new[] { R.OkButtonText, R.CancelButtonText, null }, Results = new[] { DialogResult.OK, DialogResult.Cancel } },
             new { Set = MessageBoxButtons.RetryCancel, Shown = new[] { null, R.CancelButtonText, R.RetryButtonText }, Results = new[] { DialogResult.None, DialogResult.Cancel, DialogResult.Retry } },
             new { Set = MessageBoxButtons.YesNo, Shown = new[] { R.NoButtonText, R.YesButtonText, null }, Results = new[] { DialogResult.No, DialogResult.Yes } },
-            new { Set = MessageBoxButtons.YesNoCancel, Shown = new[] { null, R.CancelButtonText, null }, Results = new[] { DialogResult.None, DialogResult.Cancel } },
+            new { Set = MessageBoxButtons.YesNoCancel, Shown = new[] { R.NoButtonText, R.CancelButtonText, R.YesButtonText }, Results = new[] { DialogResult.No, DialogResult.Cancel, DialogResult.Yes } },
+            new { Set = MessageBoxButtons.AbortRetryIgnore, Shown = new[] { R.IgnoreButtonText, R.RetryButtonText, R.AbortButtonText }, Results = new[] { DialogResult.Ignore, DialogResult.Retry, DialogResult.Abort } },
         };
         foreach (var c in cases)
         {

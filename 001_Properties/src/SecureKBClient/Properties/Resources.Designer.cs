@@ -1250,6 +1250,24 @@ namespace SecureKBClient.Properties {
         /// <summary>
         ///   Looks up a localized string.
         /// </summary>
+        internal static string AbortButtonText {
+            get {
+                return ResourceManager.GetString("AbortButtonText", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string.
+        /// </summary>
+        internal static string IgnoreButtonText {
+            get {
+                return ResourceManager.GetString("IgnoreButtonText", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string.
+        /// </summary>
         internal static string LicenseServerUrl {
             get {
                 return ResourceManager.GetString("LicenseServerUrl", resourceCulture);
