@@ -13,9 +13,12 @@ internal abstract class BackgroundTask
     protected volatile bool stopRequested;
     private Thread workerThread;
 
+    /// <summary>
+    /// Leaves the shared isStarted alone, since another instance's thread may be running.
+    /// </summary>
     public BackgroundTask()
     {
-        this.init();
+        this.stopRequested = false;
     }
 
     /******************************/
@@ -99,11 +102,19 @@ internal abstract class BackgroundTask
                 // Run must poll stopRequested to exit. Join waits at most for the timeout.
                 stopRequested = true;
                 workerThread.Join(timeout);
-
+            }
+            if (workerThread != null)
+            {
                 lock (startLock)
                 {
-                    // Cleared whether or not Join returned before the timeout.
+                    // Cleared whether or not Join returned before the timeout, and also when Run
+                    // had already returned on its own. An ended thread is let go, so a later Stop
+                    // of this instance cannot clear another task's start.
                     isStarted = false;
+                    if (!workerThread.IsAlive)
+                    {
+                        workerThread = null;
+                    }
                 }
             }
         }

@@ -110,14 +110,10 @@ internal partial class LockedStringList : MarshalByRefObject, IStringStore, IEnu
             }
             else
             {
-                // A file that could not be written is deleted, so a stale copy is not read back
-                // later. The result is true whenever a file name is set.
-                if (!bl.TrySaveCollection(bk, bm, fileName, false))
-                {
-                    File.Delete(fileName);
-                }
-
-                bResult = true;
+                // A file that could not be written is kept and the result is false, so RemoveAt
+                // and ClearAll reload it. Load deletes it there if the failed write left it
+                // unreadable, so a stale copy is not read back later.
+                bResult = bl.TrySaveCollection(bk, bm, fileName, false);
             }
         }
 
@@ -161,9 +157,8 @@ internal partial class LockedStringList : MarshalByRefObject, IStringStore, IEnu
         IEnumerator ienum;
         lock (syncRoot)
         {
-            // Only obtaining the enumerator is locked. Iteration itself happens after the lock is
-            // released.
-            ienum = bk.GetEnumerator();
+            // Iteration happens after the lock is released, so it runs over a copy taken here.
+            ienum = new List<string>(bk).GetEnumerator();
         }
 
         return ienum;

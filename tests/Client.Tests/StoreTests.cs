@@ -16,13 +16,14 @@ public class StoreTests
         public string ThreadName;
         public bool Background;
         public ManualResetEvent Started = new ManualResetEvent(false);
+        public bool EndsAtOnce;
 
         protected override void Run()
         {
             ThreadName = Thread.CurrentThread.Name;
             Background = Thread.CurrentThread.IsBackground;
             Started.Set();
-            while (!stopRequested)
+            while (!stopRequested && !EndsAtOnce)
             {
                 Thread.Sleep(10);
             }
@@ -33,9 +34,9 @@ public class StoreTests
     public void BackgroundTaskRunsOneAtATimeAndStops()
     {
         Worker first = new Worker();
-        Worker second = new Worker();
         Assert.True(first.StartThread(true, "worker"));
         Assert.True(first.Started.WaitOne(5000));
+        Worker second = new Worker();
         Assert.True(first.ThreadIsRunning);
         Assert.Equal("worker", first.ThreadName);
         Assert.True(first.Background);
@@ -46,6 +47,18 @@ public class StoreTests
         Assert.True(second.Start());
         second.Stop(false);
         Assert.False(second.ThreadIsRunning);
+
+        // A task whose Run returns on its own can be stopped and started again.
+        Worker ended = new Worker { EndsAtOnce = true };
+        Assert.True(ended.Start());
+        Assert.True(ended.Started.WaitOne(5000));
+        while (ended.ThreadIsRunning)
+        {
+            Thread.Sleep(10);
+        }
+        ended.Stop(false);
+        Assert.True(ended.Start());
+        ended.Stop(false);
     }
 
     [Fact]
@@ -73,6 +86,13 @@ public class StoreTests
         LockedStringList cleared = new LockedStringList(file);
         cleared.Load();
         Assert.Equal(0, cleared.Count);
+
+        // A save that cannot write reports failure, keeps the file and reloads it.
+        Assert.True(new ProtectedFileStore<string>().TrySaveCollection(new List<string> { "d", "e" }, codec, file, false));
+        Assert.True(list.Load());
+        ((ICollection<string>)TestSupport.Field(list, "bk")).Add("f" + codec.Separator());
+        Assert.False(list.RemoveAt(0));
+        Assert.Equal(new[] { "d", "e" }, list.Cast<string>());
     }
 
     [Fact]
