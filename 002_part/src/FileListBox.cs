@@ -86,23 +86,30 @@ public class FileListBox : System.Windows.Forms.ListBox
                 e.Graphics.DrawIcon(iconForFile, ri);
                 // Centres the text vertically, so a 16-pixel row and a 12-pixel font put it 2
                 // pixels below the row top.
-                e.Graphics.DrawString(descrip, this.Font,
-                    new SolidBrush(e.ForeColor), r.Left+ri.Width, r.Top+r.Height/2-this.Font.Height/2);
+                using (SolidBrush brush = new SolidBrush(e.ForeColor))
+                    e.Graphics.DrawString(descrip, this.Font,
+                        brush, r.Left+ri.Width, r.Top+r.Height/2-this.Font.Height/2);
 
                 // Calculate the actual width taken by the string and assign the new width to the HorizontalExtent,
                 // if it is larger than the current HorizontalExtent.
                 SetHorizontalExtent(descrip, iconForFile);
+                iconForFile.Dispose();
             }
             else
             {
                 // Reached only when the list is empty, and shows the control's own text at the top
                 // left.
-                e.Graphics.DrawString(this.ToString(), this.Font,
-                    new SolidBrush(e.ForeColor), r.Left, r.Top);
+                using (SolidBrush brush = new SolidBrush(e.ForeColor))
+                    e.Graphics.DrawString(this.ToString(), this.Font,
+                        brush, r.Left, r.Top);
             }
         }
         // When no versioninfo is available, just don't display anything.
         catch (System.ArgumentException)
+        {
+        }
+        // Nor when the file is missing, as when the base path lacks its trailing separator.
+        catch (System.IO.FileNotFoundException)
         {
         }
 

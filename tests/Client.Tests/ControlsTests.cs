@@ -52,6 +52,11 @@ public class ControlsTests
             box.Items.Add(folder + name);
             box.DrawRow(0);
             Assert.Equal(ExpectedExtent(box, folder + name, folder + name), box.HorizontalExtent);
+
+            // A missing file draws nothing and leaves the extent alone.
+            box.Items.Add(folder + "missing.dll");
+            box.DrawRow(1);
+            Assert.Equal(ExpectedExtent(box, folder + name, folder + name), box.HorizontalExtent);
         }
     }
 
