@@ -4,9 +4,9 @@ using System.Collections.Generic;
 
 internal partial class LockedStringList
 {
-    private ItemList bk = new ItemList();
-    private ProtectedFileStore<string> bl = new ProtectedFileStore<string>();
-    private TextListCodec bm = new TextListCodec();
+    private ItemList items = new ItemList();
+    private ProtectedFileStore<string> store = new ProtectedFileStore<string>();
+    private TextListCodec codec = new TextListCodec();
 
     public LockedStringList(string fileName)
     {
@@ -27,7 +27,7 @@ internal partial class LockedStringList
             this.Text = text;
         }
 
-        public void R(int state)
+        public void SetState(int state)
         {
             this.State = state;
         }

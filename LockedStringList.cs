@@ -17,11 +17,11 @@ internal partial class LockedStringList : MarshalByRefObject, IStringStore, IEnu
 
         lock (syncRoot)
         {
-            if (index >= 0 && index < bk.Count)
+            if (index >= 0 && index < items.Count)
             {
                 try
                 {
-                    bk.RemoveAt(index);
+                    items.RemoveAt(index);
                     // Each change is persisted immediately. If saving reports failure, the list is
                     // reloaded from the file so memory matches disk.
                     bResult = Save();
@@ -50,7 +50,7 @@ internal partial class LockedStringList : MarshalByRefObject, IStringStore, IEnu
 
         lock (syncRoot)
         {
-            bk.Clear();
+            items.Clear();
             // Same save-then-reload-on-failure rule as RemoveAt.
             bResult = Save();
 
@@ -71,7 +71,7 @@ internal partial class LockedStringList : MarshalByRefObject, IStringStore, IEnu
         lock (syncRoot)
         {
             // Only memory is cleared. The file keeps the old items until the next Save.
-            bk.Clear();
+            items.Clear();
         }
     }
 
@@ -84,10 +84,10 @@ internal partial class LockedStringList : MarshalByRefObject, IStringStore, IEnu
 
         lock (syncRoot)
         {
-            if (index >= 0 && index < bk.Count)
+            if (index >= 0 && index < items.Count)
             {
                 // The selected state is stored on the item as 1 or 0. It is not saved here.
-                bk[index].R((selected)?1:0);
+                items[index].SetState((selected)?1:0);
                 bResult = true;
             }
         }
@@ -113,7 +113,7 @@ internal partial class LockedStringList : MarshalByRefObject, IStringStore, IEnu
                 // A file that could not be written is kept and the result is false, so RemoveAt
                 // and ClearAll reload it. Load deletes it there if the failed write left it
                 // unreadable, so a stale copy is not read back later.
-                bResult = bl.TrySaveCollection(bk, bm, fileName, false);
+                bResult = store.TrySaveCollection(items, codec, fileName, false);
             }
         }
 
@@ -137,7 +137,7 @@ internal partial class LockedStringList : MarshalByRefObject, IStringStore, IEnu
             {
                 // An unreadable file, such as one from another user or a corrupt one, is deleted.
                 // A missing file throws FileNotFoundException out of this method.
-                if (!bl.TryLoadCollection(bk, bm, fileName, false))
+                if (!store.TryLoadCollection(items, codec, fileName, false))
                 {
                     File.Delete(fileName);
                 }
@@ -158,7 +158,7 @@ internal partial class LockedStringList : MarshalByRefObject, IStringStore, IEnu
         lock (syncRoot)
         {
             // Iteration happens after the lock is released, so it runs over a copy taken here.
-            ienum = new List<string>(bk).GetEnumerator();
+            ienum = new List<string>(items).GetEnumerator();
         }
 
         return ienum;
@@ -176,7 +176,7 @@ internal partial class LockedStringList : MarshalByRefObject, IStringStore, IEnu
             int iCount;
             lock (syncRoot)
             {
-                iCount = bk.Count;
+                iCount = items.Count;
             }
 
             return iCount;
@@ -194,7 +194,7 @@ internal partial class LockedStringList : MarshalByRefObject, IStringStore, IEnu
                 string s;
 
                 // Yields an empty string if any item contains the separator.
-                if (bm.JoinItems(bk, out s))
+                if (codec.JoinItems(items, out s))
                 {
                     sResult = s;
                 }

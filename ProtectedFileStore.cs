@@ -8,7 +8,7 @@ using System.Security.Cryptography;
 /// Stores byte buffers encrypted with DPAPI for the current Windows user, either at a file-system
 /// path or in the per-user, per-assembly isolated store, and reads them back.
 /// </summary>
-internal class ProtectedFileStore<T0> : StoreBase<T0>
+internal class ProtectedFileStore<T> : StoreBase<T>
 {
     /// <summary>
     /// Passed to both Protect and Unprotect. It must stay identical, or files written earlier can
@@ -119,7 +119,7 @@ internal class ProtectedFileStore<T0> : StoreBase<T0>
     ///////////////////////////////////////////////////////////////////////
     //TrySaveCollectionIsolated
     ///////////////////////////////////////////////////////////////////////
-    public bool TrySaveCollectionIsolated(ICollection<T0> z, CollectionCodec<T0> temp, string file)
+    public bool TrySaveCollectionIsolated(ICollection<T> collection, CollectionCodec<T> codec, string file)
     {
         if (file == StringDecoder.Decode(""))
             return false;
@@ -133,7 +133,7 @@ internal class ProtectedFileStore<T0> : StoreBase<T0>
 
             // If encoding fails, for example because an item contains the separator, nothing is
             // written and any existing file is left as it was.
-            if (temp.TryEncodeToBytes(z, out buffer, out bytes))
+            if (codec.TryEncodeToBytes(collection, out buffer, out bytes))
             {
                 bResult = TrySaveIsolated(buffer, bytes, file);
             }
@@ -149,12 +149,12 @@ internal class ProtectedFileStore<T0> : StoreBase<T0>
     ///////////////////////////////////////////////////////////////////////
     //TrySaveCollection
     ///////////////////////////////////////////////////////////////////////
-    public bool TrySaveCollection(ICollection<T0> z, CollectionCodec<T0> temp, string file,
+    public bool TrySaveCollection(ICollection<T> collection, CollectionCodec<T> codec, string file,
                      bool isIsolatedStore)
     {
         if (isIsolatedStore)
         {
-            return TrySaveCollectionIsolated(z, temp, file);
+            return TrySaveCollectionIsolated(collection, codec, file);
         }
 
         if (file == StringDecoder.Decode(""))
@@ -167,7 +167,7 @@ internal class ProtectedFileStore<T0> : StoreBase<T0>
             byte[] buffer;
             int bytes;
 
-            if (temp.TryEncodeToBytes(z, out buffer, out bytes))
+            if (codec.TryEncodeToBytes(collection, out buffer, out bytes))
             {
                 // isIsolatedStore is always false here, so this goes to the file-system path.
                 bResult = TrySaveFile(buffer, bytes, file, isIsolatedStore);
@@ -184,7 +184,7 @@ internal class ProtectedFileStore<T0> : StoreBase<T0>
     ///////////////////////////////////////////////////////////////////////
     //TryLoadIsolated
     ///////////////////////////////////////////////////////////////////////
-    public bool TryLoadIsolated(ICollection<T0> z, CollectionCodec<T0> temp,
+    public bool TryLoadIsolated(ICollection<T> collection, CollectionCodec<T> codec,
                      string file)
     {
         if (file == StringDecoder.Decode(""))
@@ -211,7 +211,7 @@ internal class ProtectedFileStore<T0> : StoreBase<T0>
                     {
                         // The full decrypted buffer is decoded. No length is stored in the file,
                         // since Unprotect returns exactly the bytes that were protected.
-                        bResult = temp.TryDecodeBytes(z, buffer, buffer.Length);
+                        bResult = codec.TryDecodeBytes(collection, buffer, buffer.Length);
                     }
                 }
             }
@@ -241,12 +241,12 @@ internal class ProtectedFileStore<T0> : StoreBase<T0>
     ///////////////////////////////////////////////////////////////////////
     //TryLoadCollection
     ///////////////////////////////////////////////////////////////////////
-    public bool TryLoadCollection(ICollection<T0> z, CollectionCodec<T0> temp, string file,
+    public bool TryLoadCollection(ICollection<T> collection, CollectionCodec<T> codec, string file,
                      bool isIsolatedStore)
     {
         if (isIsolatedStore)
         {
-            return TryLoadIsolated(z, temp, file);
+            return TryLoadIsolated(collection, codec, file);
         }
 
         if (file == StringDecoder.Decode(""))
@@ -266,7 +266,7 @@ internal class ProtectedFileStore<T0> : StoreBase<T0>
 
                 if (ReadProtected(fs, ref buffer))
                 {
-                    bResult = temp.TryDecodeBytes(z, buffer, buffer.Length);
+                    bResult = codec.TryDecodeBytes(collection, buffer, buffer.Length);
                 }
             }
         }

@@ -1,8 +1,8 @@
 using System;
 
 /// <summary>
-/// Base of the stores that keep collections of T0.
+/// Base of the stores that keep collections of T.
 /// </summary>
-internal abstract class StoreBase<T0>
+internal abstract class StoreBase<T>
 {
 }

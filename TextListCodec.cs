@@ -21,7 +21,7 @@ internal class TextListCodec : CollectionCodec<string>
     ///////////////////////////////////////////////////////////////////////
     //TryEncodeToBytes
     ///////////////////////////////////////////////////////////////////////
-    public bool TryEncodeToBytes(ICollection<string> z, out byte[] buffer, out int bytes)
+    public bool TryEncodeToBytes(ICollection<string> collection, out byte[] buffer, out int bytes)
     {
         bool bResult = false;
         // On failure callers still get a non-null one-byte array, with a count of zero.
@@ -31,7 +31,7 @@ internal class TextListCodec : CollectionCodec<string>
         try
         {
             string sDelimitedStr;
-            if (TryJoinItems(z, out sDelimitedStr))
+            if (TryJoinItems(collection, out sDelimitedStr))
             {
                 buffer = Encoding.Unicode.GetBytes(sDelimitedStr);
                 // This equals buffer.Length: two bytes per UTF-16 code unit, so a 5-char joined
@@ -51,7 +51,7 @@ internal class TextListCodec : CollectionCodec<string>
     ///////////////////////////////////////////////////////////////////////
     //TryJoinItems
     ///////////////////////////////////////////////////////////////////////
-    public bool TryJoinItems(ICollection<string> z, out string sDelimitedStr)
+    public bool TryJoinItems(ICollection<string> collection, out string sDelimitedStr)
     {
         bool bResult = false;
         sDelimitedStr = StringDecoder.Decode("");
@@ -60,7 +60,7 @@ internal class TextListCodec : CollectionCodec<string>
         {
             StringBuilder sb = new StringBuilder();
 
-            foreach (string s in z)
+            foreach (string s in collection)
             {
                 // An item that contains the separator would come back as several items after a
                 // reload, so the whole join fails instead.
@@ -86,7 +86,7 @@ internal class TextListCodec : CollectionCodec<string>
     ///////////////////////////////////////////////////////////////////////
     //TryDecodeBytes
     ///////////////////////////////////////////////////////////////////////
-    public bool TryDecodeBytes(ICollection<string> z, byte[] buffer, int bytes)
+    public bool TryDecodeBytes(ICollection<string> collection, byte[] buffer, int bytes)
     {
         bool bResult = false;
 
@@ -97,7 +97,7 @@ internal class TextListCodec : CollectionCodec<string>
             if (bytes == 0)
             {
                 //empty buffer
-                z.Clear();
+                collection.Clear();
                 bResult = true;
             }
             else if (bytes > 0 && bytes <= buffer.Length)
@@ -109,7 +109,7 @@ internal class TextListCodec : CollectionCodec<string>
                 d.GetChars(buffer, 0, bytes, chars, 0, true);
                 string sDelimitedStr = new String(chars);
 
-                bResult = TrySplitText(z, sDelimitedStr);
+                bResult = TrySplitText(collection, sDelimitedStr);
             }
         }
         catch (Exception)
@@ -122,7 +122,7 @@ internal class TextListCodec : CollectionCodec<string>
     ///////////////////////////////////////////////////////////////////////
     //TrySplitText
     ///////////////////////////////////////////////////////////////////////
-    public bool TrySplitText(ICollection<string> z, string sDelimitedStr)
+    public bool TrySplitText(ICollection<string> collection, string sDelimitedStr)
     {
         bool bResult = false;
 
@@ -132,13 +132,13 @@ internal class TextListCodec : CollectionCodec<string>
             // below, so empty strings never survive a round trip.
             string[] items = sDelimitedStr.Split(StringDecoder.Decode("ᓥ").ToCharArray());
             // The target is cleared only after Split has succeeded.
-            z.Clear();
+            collection.Clear();
 
             foreach (string s in items)
             {
                 if (s != null && s != StringDecoder.Decode("") && s.Length > 0)
                 {
-                    z.Add(s);
+                    collection.Add(s);
                 }
             }
 
@@ -154,32 +154,32 @@ internal class TextListCodec : CollectionCodec<string>
     ///////////////////////////////////////////////////////////////////////
     //EncodeToBytes
     ///////////////////////////////////////////////////////////////////////
-    public bool EncodeToBytes(ICollection<string> z, out byte[] buffer, out int bytes)
+    public bool EncodeToBytes(ICollection<string> collection, out byte[] buffer, out int bytes)
     {
-        return TryEncodeToBytes(z, out buffer, out bytes);
+        return TryEncodeToBytes(collection, out buffer, out bytes);
     }
 
     ///////////////////////////////////////////////////////////////////////
     //JoinItems
     ///////////////////////////////////////////////////////////////////////
-    public bool JoinItems(ICollection<string> z, out string sDelimitedStr)
+    public bool JoinItems(ICollection<string> collection, out string sDelimitedStr)
     {
-        return TryJoinItems(z, out sDelimitedStr);
+        return TryJoinItems(collection, out sDelimitedStr);
     }
 
     ///////////////////////////////////////////////////////////////////////
     //DecodeBytes
     ///////////////////////////////////////////////////////////////////////
-    public bool DecodeBytes(ICollection<string> z, byte[] buffer, int bytes)
+    public bool DecodeBytes(ICollection<string> collection, byte[] buffer, int bytes)
     {
-        return TryDecodeBytes(z, buffer, bytes);
+        return TryDecodeBytes(collection, buffer, bytes);
     }
 
     ///////////////////////////////////////////////////////////////////////
     //SplitText
     ///////////////////////////////////////////////////////////////////////
-    public bool SplitText(ICollection<string> z, string sDelimitedStr)
+    public bool SplitText(ICollection<string> collection, string sDelimitedStr)
     {
-        return TrySplitText(z, sDelimitedStr);
+        return TrySplitText(collection, sDelimitedStr);
     }
 }

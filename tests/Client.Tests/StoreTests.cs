@@ -90,7 +90,7 @@ public class StoreTests
         // A save that cannot write reports failure, keeps the file and reloads it.
         Assert.True(new ProtectedFileStore<string>().TrySaveCollection(new List<string> { "d", "e" }, codec, file, false));
         Assert.True(list.Load());
-        ((ICollection<string>)TestSupport.Field(list, "bk")).Add("f" + codec.Separator());
+        ((ICollection<string>)TestSupport.Field(list, "items")).Add("f" + codec.Separator());
         Assert.False(list.RemoveAt(0));
         Assert.Equal(new[] { "d", "e" }, list.Cast<string>());
     }
