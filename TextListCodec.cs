@@ -12,7 +12,6 @@ internal class TextListCodec : CollectionCodec<string>
     {
     }
 
-    [System.Runtime.CompilerServices.SpecialName]
     public string Separator()
     {
         return StringDecoder.Decode("ᓥ");
