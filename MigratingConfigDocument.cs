@@ -36,14 +36,14 @@ class MigratingConfigDocument : ConfigDocument
                 {
                     // Read before the rebuild, which would replace them. If any is missing,
                     // AppException ends the load with false.
-                    String sessionIDnode = this.GetString(SecureKBClient.Properties.Resources.SessionIdNode);
-                    String adminIDnode = this.GetString(SecureKBClient.Properties.Resources.AdminIdNode);
-                    String hardwareIDnode = this.GetString(SecureKBClient.Properties.Resources.HardwareIdNode);
+                    String sessionId = this.GetString(SecureKBClient.Properties.Resources.SessionIdNode);
+                    String adminId = this.GetString(SecureKBClient.Properties.Resources.AdminIdNode);
+                    String hardwareId = this.GetString(SecureKBClient.Properties.Resources.HardwareIdNode);
                     if (base.LoadDocument(true))
                     {
-                        this.SetNodeValue(SecureKBClient.Properties.Resources.SessionIdNode, sessionIDnode);
-                        this.SetNodeValue(SecureKBClient.Properties.Resources.AdminIdNode, adminIDnode);
-                        this.SetNodeValue(SecureKBClient.Properties.Resources.HardwareIdNode, hardwareIDnode);
+                        this.SetNodeValue(SecureKBClient.Properties.Resources.SessionIdNode, sessionId);
+                        this.SetNodeValue(SecureKBClient.Properties.Resources.AdminIdNode, adminId);
+                        this.SetNodeValue(SecureKBClient.Properties.Resources.HardwareIdNode, hardwareId);
 
                         // The new default-id node goes right after the hardware id node.
                         InsertNewNode(SecureKBClient.Properties.Resources.HardwareIdNode, expectedDefaultId);
