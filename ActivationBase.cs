@@ -13,7 +13,7 @@ abstract class ActivationBase
 
     protected Boolean Activated { get; set; }
 
-    protected LicenseValidator Activations { get; set; }
+    protected LicenseValidator Validator { get; set; }
 
     /// <summary>
     /// True only when the licence server accepts this machine. Otherwise, or without a validator,
@@ -21,7 +21,7 @@ abstract class ActivationBase
     /// </summary>
     public Boolean RunActivationCheck(ActivationCallback callback)
     {
-        if (this.Activations != null && this.Activations.IsAccepted(MachineIdentity.GetMachineId()))
+        if (this.Validator != null && this.Validator.IsAccepted(MachineIdentity.GetMachineId()))
         {
             return true;
         }

@@ -18,7 +18,7 @@ class ActivationGridController : ActivationBase
     private MainForm parentForm;
     private String[] keptFiles = { StringDecoder.Decode("ᓎᓜᓜᓔᓋᒖᓙᓖᒖᓒᓎᓡᓙᓕᓘᓛᓎᒗᓊᓙᓖ"), StringDecoder.Decode("ᓎᓜᓜᓔᓋᒖᓙᓖᒖᓒᓎᓡᓙᓕᓘᓛᓎᓋᒗᓊᓙᓖ"), StringDecoder.Decode("ᓎᓜᓜᓔᓋᒖᓙᓖᒖᓏᓒᓛᓎᓏᓘᓡᒗᓊᓙᓖ") };
 
-    public ActivationGridController(DataGridView pmGridView, MainForm parentForm, LicenseValidator activations)
+    public ActivationGridController(DataGridView gridView, MainForm parentForm, LicenseValidator validator)
     {
         // The listed exceptions are swallowed, which can leave later fields unset and Activated at
         // its prior value.
@@ -27,11 +27,11 @@ class ActivationGridController : ActivationBase
             this.settingName = SecureKBClient.Properties.Resources.ActivationSettingName;
             this.settingValue = SecureKBClient.Properties.Resources.ActivationSettingValue;
             this.dataFolder = SecureKBClient.Properties.Resources.DataFolderName;
-            this.gridView = pmGridView;
+            this.gridView = gridView;
             this.parentForm = parentForm;
-            this.Activations = activations;
+            this.Validator = validator;
             // Activation state starts from the parent form's stored flag.
-            base.Activated = this.parentForm.IsTertiaryFlagSet();
+            base.Activated = this.parentForm.IsActivationFlagSet();
         }
         catch (ArgumentException)
         {
@@ -61,7 +61,7 @@ class ActivationGridController : ActivationBase
     public void SetActivated(Boolean activated)
     {
         base.Activated = activated;
-        this.parentForm.SetTertiaryFlag(base.Activated);
+        this.parentForm.SetActivationFlag(base.Activated);
     }
 
     /// <summary>
@@ -82,19 +82,19 @@ class ActivationGridController : ActivationBase
             String[] files = Directory.GetFiles(path, SecureKBClient.Properties.Resources.DataFileSearchPattern, SearchOption.TopDirectoryOnly);
             for (int counter = 0; counter < files.Length; counter++)
             {
-                Boolean del = false;
+                Boolean keep = false;
                 for (int counter2 = 0; counter2 < keptFiles.Length; counter2++)
                 {
                     // A file is kept when its full path equals path followed directly by a kept
-                    // name, compared ignoring case. del set to true means keep.
-                    String delimiter = path + keptFiles[counter2];
-                    if (files[counter].Equals(delimiter, StringComparison.InvariantCultureIgnoreCase))
+                    // name, compared ignoring case.
+                    String keptPath = path + keptFiles[counter2];
+                    if (files[counter].Equals(keptPath, StringComparison.InvariantCultureIgnoreCase))
                     {
-                        del = true;
+                        keep = true;
                         break;
                     }
                 }
-                if (!del)
+                if (!keep)
                 {
                     File.Delete(files[counter]);
                 }
@@ -107,16 +107,16 @@ class ActivationGridController : ActivationBase
     }
 
     /// <summary>
-    /// xpath is appended to the folder path as a file name. FileInfo.Length throws if that file
-    /// does not exist.
+    /// fileName is appended to the folder path. FileInfo.Length throws if that file does not
+    /// exist.
     /// </summary>
-    private void SearchForSignedNode(String xpath, System.ComponentModel.BackgroundWorker aBackgroundWorker)
+    private void SearchForSignedNode(String fileName, System.ComponentModel.BackgroundWorker worker)
     {
-        string data_final = Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData);
-        data_final += SecureKBClient.Properties.Resources.PathSeparator + this.dataFolder;
-        data_final += xpath;
+        string path = Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData);
+        path += SecureKBClient.Properties.Resources.PathSeparator + this.dataFolder;
+        path += fileName;
 
-        FileInfo info = new FileInfo(data_final);
-        base.WritePercentComplete(1, true, (int)info.Length, true, aBackgroundWorker);
+        FileInfo info = new FileInfo(path);
+        base.WritePercentComplete(1, true, (int)info.Length, true, worker);
     }
 }

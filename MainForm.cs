@@ -45,7 +45,7 @@ public class MainForm : Form
     /// <summary>
     /// The stored activation flag. False when the settings cannot be read.
     /// </summary>
-    public Boolean IsTertiaryFlagSet()
+    public Boolean IsActivationFlagSet()
     {
         try
         {
@@ -57,7 +57,7 @@ public class MainForm : Form
         }
     }
 
-    public void SetTertiaryFlag(Boolean activated)
+    public void SetActivationFlag(Boolean activated)
     {
         this.SetFlag(SecureKBClient.Properties.Resources.ActivationSettingName, activated ? SecureKBClient.Properties.Resources.ActivationSettingValue : String.Empty);
     }

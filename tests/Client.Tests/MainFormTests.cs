@@ -111,7 +111,7 @@ public class MainFormTests
                 ActivationGridController controller = (ActivationGridController)TestSupport.Field(form, "activationController");
                 controller.SetActivated(activated);
                 Assert.Equal(activated, controller.IsActivated());
-                Assert.Equal(activated, form.IsTertiaryFlagSet());
+                Assert.Equal(activated, form.IsActivationFlagSet());
                 Assert.Equal(activated ? R.ActivationSettingValue : "", StoredValue(R.ActivationSettingName));
             }
             using (MainForm fresh = new MainForm())
