@@ -13,11 +13,10 @@ public static class MachineIdentity
 	{
 		// Three hardware parts joined by a separator and hashed. Changing the order, separator or
 		// encoding changes the id on every machine.
-		String txtProcessorID = String.Empty;
-		txtProcessorID = GetFirstIdentityPart() + StringDecoder.Decode("ᑳ");
-		txtProcessorID += GetSecondIdentityPart() + StringDecoder.Decode("ᑳ");
-		txtProcessorID += GetThirdIdentityPart();
-		return ComputeHash(txtProcessorID);
+		String identity = GetFirstIdentityPart() + StringDecoder.Decode("ᑳ");
+		identity += GetSecondIdentityPart() + StringDecoder.Decode("ᑳ");
+		identity += GetThirdIdentityPart();
+		return ComputeHash(identity);
 	}
 
 	/// <summary>
@@ -85,7 +84,7 @@ public static class MachineIdentity
 	}
 
 	#region "hashing function"
-	private static String ComputeHash(string txtType)
+	private static String ComputeHash(string text)
 	{
 		String sha1 = StringDecoder.Decode("");
 
@@ -93,7 +92,7 @@ public static class MachineIdentity
 		{
 			// UTF-16 bytes go into SHA-1, which yields 20 bytes. Each byte is appended in order
 			// using the same format string.
-			Byte[] buffer = Encoding.Unicode.GetBytes(txtType);
+			Byte[] buffer = Encoding.Unicode.GetBytes(text);
 			SHA1 cryptoSHA1 = new SHA1Managed();
 
 			Byte[] hash = cryptoSHA1.ComputeHash(buffer);
